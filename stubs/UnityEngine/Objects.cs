@@ -34,7 +34,7 @@ namespace UnityEngine {
 
         /// <summary>A UI object is made with typeof(RectTransform), which takes the Transform's place.</summary>
         public GameObject(string name, params Type[] components)
-            : this(name, components.Contains(typeof(RectTransform)) ? new Component[] { new RectTransform() } : new Component[] { new Transform() }) {
+            : this(name, new[] { components.Contains(typeof(RectTransform)) ? new RectTransform() : new Transform() }) {
             foreach (var type in components.Where(t => t != typeof(RectTransform)))
                 AddComponent(type);
         }
@@ -54,6 +54,7 @@ namespace UnityEngine {
 
         Component Add(Component component) {
             component.gameObject = this;
+            // A cloned Transform starts with no parent and no children of its own.
             if (component is Transform t) {
                 t.children = new List<Transform>();
                 t._parent = null;
@@ -75,7 +76,7 @@ namespace UnityEngine {
 
     public class Component : Object {
         public GameObject gameObject { get; internal set; }
-        public Transform transform => gameObject?.transform;
+        public Transform transform => gameObject.transform;
         public override string name { get => gameObject.name; set => gameObject.name = value; }
 
         public T GetComponent<T>() => gameObject.GetComponent<T>();
