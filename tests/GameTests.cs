@@ -140,9 +140,9 @@ public class GameTests {
     public void TilesRobotAndEnemiesTakeTheCellSizeAndEaseToTheirCells() {
         Play("play", "leftup");
         // 5 x 2 cells: the smaller of 1920 / 5 and 0.7 * 1080 / 2.
-        var tile = game.gridParent.GetChild(7);
+        var tile = (RectTransform) game.gridParent.GetChild(7);
         Assert.Equal("[3 1]", tile.name);
-        Assert.Equal((1134f, -378f, 378f), (((RectTransform) tile).anchoredPosition.x, ((RectTransform) tile).anchoredPosition.y, ((RectTransform) tile).sizeDelta.x));
+        Assert.Equal((1134f, -378f, 378f), (tile.anchoredPosition.x, tile.anchoredPosition.y, tile.sizeDelta.x));
         Assert.Equal(378f, game.player.sizeDelta.x);
 
         UnityEngine.Object.FindObjectOfType<CommandReceiver>().Run();
