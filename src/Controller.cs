@@ -37,6 +37,7 @@ public class Controller : MonoBehaviour {
     List<Enemy> enemies;
 
     Coroutine existingFlagSet;
+    GameObject rocket;
 
     /// <summary>
     /// Cells are square, sized to the smaller of width/columns and 70% of height/rows. For example,
@@ -52,10 +53,15 @@ public class Controller : MonoBehaviour {
     }
 
     /// <summary>
-    /// Clears the queued flags first so the previous level's flags are not run on the new board.
+    /// Clears the queued flags and stops the playback first so the previous level's flags are not
+    /// run on the new board.
     /// </summary>
     void PlayNextLevel(){
         FindObjectOfType<CommandReceiver>().SilentReset();
+        if(existingFlagSet != null) {
+            StopCoroutine(existingFlagSet);
+            if (rocket) Destroy(rocket);
+        }
         currentLevelIDX++;
         Play(LevelOrder.GetLevel(currentLevelIDX));
     }
@@ -114,10 +120,11 @@ public class Controller : MonoBehaviour {
     /// </summary>
     /// <param name="flagSet">Set of flags to apply with command sets.</param>
     public void ApplyFlagSet(List<Flag> flagSet) {
-        // Only one playback runs at a time. A new run stops the old coroutine, and PlayBack resets
-        // the board before starting.
+        // Only one playback runs at a time. A new run stops the old coroutine and removes its rocket
+        // if one is in flight, and PlayBack resets the board before starting.
         if(existingFlagSet != null) {
             StopCoroutine(existingFlagSet);
+            if (rocket) Destroy(rocket);
         }
 
         existingFlagSet = StartCoroutine(PlayBack(flagSet));
@@ -308,7 +315,7 @@ public class Controller : MonoBehaviour {
             yield break;
 
         if (IsEnemyAt(position)) {
-            Enemy enemy = enemies.First(e => e.position == position);
+            Enemy enemy = enemies.First(e => !e.isDead && e.position == position);
             enemy.Die();
         }
         else {
@@ -323,7 +330,7 @@ public class Controller : MonoBehaviour {
         Vector2 worldFrom = GetWorldPosition(from);
         Vector2 worldTo = GetWorldPosition(to);
 
-        var rocket = Instantiate(bazookaRocket, enemyParent);
+        rocket = Instantiate(bazookaRocket, enemyParent);
         var rocketTransform = rocket.GetComponent<RectTransform>();
 
         rocket.transform.localScale = Vector3.one;
@@ -502,10 +509,11 @@ public class Controller : MonoBehaviour {
 
         // Works on a copy so detaching enemies leaves the source level intact.
         currentLevel = level.Copy();
-        enemies = currentLevel.DetachEnemies(CreateEnemyObj);
-
+        // The board size comes first, so the enemies are sized and placed for this level's cells.
         boardHeight = currentLevel.height;
         boardWidth = currentLevel.width;
+
+        enemies = currentLevel.DetachEnemies(CreateEnemyObj);
 
         // South is used for any start direction not listed below.
         RotationStep rotation = Robot.South;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -157,6 +158,15 @@ public class GameTests {
         Play("next", "next");
         Assert.All(new[] { game.player }.Concat(Enumerable.Range(0, game.enemyParent.childCount).Select(i => (RectTransform) game.enemyParent.GetChild(i))),
             rt => Assert.Equal(252f, rt.sizeDelta.x));
+
+        // The third level first: its enemies are placed for its cells from the start.
+        var levels = ((LevelOrder) typeof(LevelOrder).GetProperty("instance", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).levels;
+        levels.Reverse();
+        try {
+            Assert.StartsWith(">B rr .. ## GG\n## .. ## e> ..\n## e^ ## e< ev\n", Play("esc", "play").Last());
+        } finally {
+            levels.Reverse();
+        }
     }
 
     [Fact]

@@ -113,10 +113,7 @@ namespace UnityEngine {
         internal bool Ready => Running && Engine.frame >= resumeFrame && Engine.time >= resumeTime
             && (waitingFor == null || !waitingFor.Running);
 
-        internal void Stop() {
-            stopped = true;
-            waitingFor?.Stop();
-        }
+        internal void Stop() => stopped = true;
 
         internal void Step() {
             waitingFor = null;

@@ -128,7 +128,7 @@ namespace UnityEngine {
     public class MonoBehaviour : Component {
         public Coroutine StartCoroutine(System.Collections.IEnumerator routine) => Engine.StartCoroutine(this, routine);
 
-        /// <summary>Stops the coroutine and the ones nested in it.</summary>
+        /// <summary>Stops the coroutine and the IEnumerators it yielded; a Coroutine it waits on runs on.</summary>
         public void StopCoroutine(Coroutine routine) => routine.Stop();
     }
 
