@@ -45,18 +45,18 @@ public class Level : ScriptableObject {
 		// Keeps existing rows up to the new height and fills added rows with blank tiles of the
 		// current width; rows must already be non-null here.
 		set {
-			Row[] newCols = new Row[value];
-            for(int x = 0; x < newCols.Length && x < rows.Length; x++) {
-                newCols[x] = rows[x];
+			Row[] newRows = new Row[value];
+            for(int y = 0; y < newRows.Length && y < rows.Length; y++) {
+                newRows[y] = rows[y];
             }
 
             // Runs after the copy, so only rows beyond the old height are created.
-            for(int i = 0; i < newCols.Length; i++) {
-                if(newCols[i] == null) {
-                    newCols[i] = new Row(width);
+            for(int i = 0; i < newRows.Length; i++) {
+                if(newRows[i] == null) {
+                    newRows[i] = new Row(width);
                 }
             }
-            rows = newCols;
+            rows = newRows;
 		}
 	}
 
