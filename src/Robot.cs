@@ -177,15 +177,15 @@ public class Robot {
 		//Sets the rotation of the robot when there has been a change 
 		public IEnumerator SetImageRotation() {
 			//Determines the rotation dependent on which direction the robot is facing
-			RotationStep rotationMatrix = robot.GetRotation();
+			RotationStep rotation = robot.GetRotation();
 			Quaternion targetRotation;
 			// Compared by reference, so only the four shared Robot steps map correctly; anything
 			// else gets 270°.
-			if(rotationMatrix == Robot.North) {
+			if(rotation == Robot.North) {
 				targetRotation = Quaternion.Euler(0, 0, 180);
-			} else if(rotationMatrix == Robot.East) {
+			} else if(rotation == Robot.East) {
 				targetRotation = Quaternion.Euler(0, 0, 90);
-			} else if(rotationMatrix == Robot.South) {
+			} else if(rotation == Robot.South) {
 				targetRotation = Quaternion.Euler(0, 0, 0);
 			} else {
 				targetRotation = Quaternion.Euler(0, 0, 270);
