@@ -102,9 +102,7 @@ public class Controller : MonoBehaviour {
     Vector2 GetWorldPosition(IntVector2 position) {
         // Rows grow downward on screen. For example, row 2 with a cell size of 50 sits at y =
         // -100.
-        Vector2 screenPos = offset + new Vector2(position.x * minSize, position.y * -minSize);
-
-        return screenPos;
+        return offset + new Vector2(position.x * minSize, position.y * -minSize);
     }
 
     Vector2 GetPlayerWorldPosition() {
@@ -213,7 +211,7 @@ public class Controller : MonoBehaviour {
 
 
             // Enemies step only after a whole flag has run, and only onto Blank tiles.
-            if (enemies.Where(e => !e.isDead).ToList().Count > 0) {
+            if (enemies.Any(e => !e.isDead)) {
                 foreach (var enemy in enemies.Where(e => !e.isDead)) {
                     enemy.MoveForward(
                         pos => TileTypeAtPosition(pos) == TileType.Blank
@@ -574,7 +572,6 @@ public class Controller : MonoBehaviour {
         rt.name = "ENEMY";
         rt.GetComponentInChildren<Image>().sprite = TextureRegister.GetSprite(tileType);
 
-        rt = rt.GetComponent<RectTransform>();
         rt.sizeDelta = new Vector2(minSize, minSize);
         rt.anchoredPosition = GetWorldPosition(position);
         return rt;
